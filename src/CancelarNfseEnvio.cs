@@ -1,0 +1,10 @@
+namespace nfse_centi {
+    using System.Xml.Serialization;
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.centi.com.br/files/nfse.xsd")]
+    [System.Xml.Serialization.XmlRootAttribute(Namespace="http://www.centi.com.br/files/nfse.xsd", IsNullable=false)]
+    public class CancelarNfseEnvio {
+        
+        public tcPedidoCancelamento Pedido;
+    }
+}

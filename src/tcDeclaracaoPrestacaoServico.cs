@@ -1,0 +1,15 @@
+namespace nfse_centi {
+    using System.Xml.Serialization;
+
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.centi.com.br/files/nfse.xsd")]
+    public class tcDeclaracaoPrestacaoServico {
+        
+        /// <summary>
+        /// The Signature of the declaration follows InfDeclaracaoPrestacaoServico.
+        /// </summary>
+        public tcInfDeclaracaoPrestacaoServico InfDeclaracaoPrestacaoServico;
+        
+        [System.Xml.Serialization.XmlElementAttribute(Namespace="http://www.w3.org/2000/09/xmldsig#")]
+        public SignatureType Signature;
+    }
+}
