@@ -106,6 +106,27 @@ namespace testes
             return resposta;
         }
 
+        protected static BeltaroConsultarNfseRpsEnvio ConsultaRps(string ambiente, string numero)
+        {
+            return new BeltaroConsultarNfseRpsEnvio
+            {
+                Ambiente = ambiente,
+                Credenciais = Credenciais(),
+                ConsultarNfseRpsEnvio = new ConsultarNfseRpsEnvio { IdentificacaoRps = new tcIdentificacaoRps { Numero = numero, Serie = "A", Tipo = 1 }, Prestador = Prestador() }
+            };
+        }
+
+        // Número da NFS-e no integrador: o ano e o número da prefeitura com zeros à esquerda.
+        protected static BeltaroConsultarNfseEnvio ConsultaNfse(string numero)
+        {
+            return new BeltaroConsultarNfseEnvio
+            {
+                Ambiente = "p",
+                Credenciais = Credenciais(),
+                ConsultarNfseFaixaEnvio = new ConsultarNfseFaixaEnvio { Prestador = Prestador(), Faixa = new ConsultarNfseFaixaEnvioFaixa { NumeroNfseInicial = numero } }
+            };
+        }
+
         protected static XmlDocument Xml(string texto)
         {
             XmlDocument doc = new XmlDocument();

@@ -1210,17 +1210,17 @@ namespace plugins
                     nfseDest.ValoresNfse.BaseCalculoSpecified = false;
                     nfseDest.ValoresNfse.AliquotaSpecified = false;
                     nfseDest.ValoresNfse.ValorIssSpecified = false;
-                    // For example, with ValorServicos 1000.00 and ValorPis 6.50 whose
-                    // ValorPisSpecified is false, and no other retention, the net value is 993.50.
-                    // A retention whose Specified flag is true is subtracted as 0. ISS, deductions
+                    // For example, with ValorServicos 1000.00 and ValorPis 6.50 present in the
+                    // reply (ValorPisSpecified true), and no other retention, the net value is
+                    // 993.50. A retention absent from the reply is subtracted as 0. ISS, deductions
                     // and discounts are not included.
                     nfseDest.ValoresNfse.ValorLiquidoNfse =
                         infRPSorig.Servico.Valores.ValorServicos -
-                        (infRPSorig.Servico.Valores.ValorPisSpecified ? 0 : infRPSorig.Servico.Valores.ValorPis) -
-                        (infRPSorig.Servico.Valores.ValorCofinsSpecified ? 0 : infRPSorig.Servico.Valores.ValorCofins) -
-                        (infRPSorig.Servico.Valores.ValorInssSpecified ? 0 : infRPSorig.Servico.Valores.ValorInss) -
-                        (infRPSorig.Servico.Valores.ValorIrSpecified ? 0 : infRPSorig.Servico.Valores.ValorIr) -
-                        (infRPSorig.Servico.Valores.ValorCsllSpecified ? 0 : infRPSorig.Servico.Valores.ValorCsll);
+                        (infRPSorig.Servico.Valores.ValorPisSpecified ? infRPSorig.Servico.Valores.ValorPis : 0) -
+                        (infRPSorig.Servico.Valores.ValorCofinsSpecified ? infRPSorig.Servico.Valores.ValorCofins : 0) -
+                        (infRPSorig.Servico.Valores.ValorInssSpecified ? infRPSorig.Servico.Valores.ValorInss : 0) -
+                        (infRPSorig.Servico.Valores.ValorIrSpecified ? infRPSorig.Servico.Valores.ValorIr : 0) -
+                        (infRPSorig.Servico.Valores.ValorCsllSpecified ? infRPSorig.Servico.Valores.ValorCsll : 0);
                 }
                 nfseDest.ValorCreditoSpecified = false;
                 //outras constantes
@@ -1422,12 +1422,13 @@ namespace plugins
         //Monta o caminho de um arquivo dentro da pasta lotes
         private static string CaminhoLote(string pasta, string nome)
         {
-            // Builds "lotes\<pasta>\<nome>" relative to the current working directory. For
-            // example, pasta "12345678000199" and nome "42" give "lotes\12345678000199\42". A null
+            // Builds "lotes<sep><pasta><sep><nome>" relative to the current working directory, with
+            // the platform's separator. For example, pasta "12345678000199" and nome "42" give
+            // "lotes/12345678000199/42" on Linux. A null
             // nome returns the folder itself. Both parts come from request data. Any value that
-            // resolves outside the lotes folder (such as "..\x" or a rooted path) throws
+            // resolves outside the lotes folder (such as "../x" or a rooted path) throws
             // ArgumentException, so callers get an exception, not a path.
-            string caminho = "lotes\\" + pasta + (nome == null ? "" : "\\" + nome);
+            string caminho = "lotes" + Path.DirectorySeparatorChar + pasta + (nome == null ? "" : Path.DirectorySeparatorChar + nome);
             // The trailing separator is appended so that a sibling folder such as "lotes2" cannot
             // pass the StartsWith test as if it were inside "lotes".
             string raiz = Path.GetFullPath("lotes").TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;

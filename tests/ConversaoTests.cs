@@ -1,0 +1,51 @@
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
+using plugins;
+using Xunit;
+
+namespace testes
+{
+    // As conversões públicas do plug-in e as regras de ConverteNfse que as consultas usam.
+    public class ConversaoTests : TesteComServico
+    {
+        private const string NFSE_CENTI =
+            "<GerarNfseResposta xmlns='http://www.centi.com.br/files/nfse.xsd'><ListaNfse><CompNfse><Nfse><InfNfse Id='N42'>" +
+            "<Numero>000042</Numero><CodigoVerificacao>ABC123</CodigoVerificacao><DataEmissao>2026-12-01T10:00:00</DataEmissao>" +
+            "<OutrasInformacoes>teste</OutrasInformacoes><DeclaracaoPrestacaoServico><InfDeclaracaoPrestacaoServico><Servico>" +
+            "<Valores><ValorServicos>1000.00</ValorServicos><ValorPis>6.50</ValorPis><Aliquota>2</Aliquota></Valores>" +
+            "<CodigoMunicipio>3550308</CodigoMunicipio></Servico><Prestador><CpfCnpj><Cnpj>" + CNPJ + "</Cnpj></CpfCnpj></Prestador>" +
+            "</InfDeclaracaoPrestacaoServico></DeclaracaoPrestacaoServico></InfNfse></Nfse></CompNfse></ListaNfse></GerarNfseResposta>";
+
+        private static T Le<T>(string xml)
+        {
+            return (T)new XmlSerializer(typeof(T)).Deserialize(new MemoryStream(Encoding.UTF8.GetBytes(xml)));
+        }
+
+        private static nfsetipos.tcInfNfse ConverteNfse(nfse_centi.GerarNfseResposta nfse)
+        {
+            return (nfsetipos.tcInfNfse)new plugin_centi2().ConverteConsultarNfseResposta(nfse).Item;
+        }
+
+        [Fact]
+        public void ValorLiquidoDescontaSoAsRetencoesPresentes()
+        {
+            nfse_centi.GerarNfseResposta nfse = Le<nfse_centi.GerarNfseResposta>(NFSE_CENTI);
+            nfse_centi.tcValoresDeclaracaoServico valores = nfse.ListaNfse.CompNfse.Nfse.InfNfse.DeclaracaoPrestacaoServico.InfDeclaracaoPrestacaoServico.Servico.Valores;
+            valores.ValorCofins = 10.00m;
+            valores.ValorCofinsSpecified = false;
+
+            Assert.Equal(993.50m, ConverteNfse(nfse).ValoresNfse.ValorLiquidoNfse);
+        }
+
+        [Fact]
+        public void NumeroNotaPrefeituraMantemONumeroRecebido()
+        {
+            Assert.Equal("42", ConverteNfse(Le<nfse_centi.GerarNfseResposta>(NFSE_CENTI)).Numero);
+
+            Directory.CreateDirectory("parametros");
+            File.WriteAllText(Path.Combine("parametros", CNPJ + ".ini"), "[Prestador]\nNumeroNotaPrefeitura=S\n");
+            Assert.Equal("000042", ConverteNfse(Le<nfse_centi.GerarNfseResposta>(NFSE_CENTI)).Numero);
+        }
+    }
+}
