@@ -47,5 +47,33 @@ namespace testes
             File.WriteAllText(Path.Combine("parametros", CNPJ + ".ini"), "[Prestador]\nNumeroNotaPrefeitura=S\n");
             Assert.Equal("000042", ConverteNfse(Le<nfse_centi.GerarNfseResposta>(NFSE_CENTI)).Numero);
         }
+
+        [Fact]
+        public void ConversoesPublicasDeRespostasDaCenti()
+        {
+            plugin_centi2 conversor = new plugin_centi2();
+            nfsetipos.CancelarNfseResposta cancelamento = conversor.ConverteCancelarNfseResposta(Le<nfse_centi.CancelarNfseResposta>(
+                "<CancelarNfseResposta xmlns='http://www.centi.com.br/files/nfse.xsd'><RetCancelamento><NfseCancelamento versao='2.00'>" +
+                "<Confirmacao><Pedido><InfPedidoCancelamento Id='C1'><IdentificacaoNfse><Numero>42</Numero><CpfCnpj><Cnpj>" + CNPJ + "</Cnpj></CpfCnpj>" +
+                "<InscricaoMunicipal>12345</InscricaoMunicipal><CodigoMunicipio>3550308</CodigoMunicipio></IdentificacaoNfse>" +
+                "<CodigoCancelamento>2</CodigoCancelamento></InfPedidoCancelamento></Pedido><DataHora>2026-12-01T10:00:00</DataHora>" +
+                "</Confirmacao></NfseCancelamento></RetCancelamento></CancelarNfseResposta>"));
+            nfsetipos.tcCancelamentoNfse nfseCancelamento = Assert.Single(((nfsetipos.RetCancelamento)cancelamento.Item).NfseCancelamento);
+            Assert.Equal("2.00", nfseCancelamento.versao);
+            Assert.Equal("C1", nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.Id);
+            Assert.Equal("42", nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
+            Assert.Equal("12345", nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal);
+            Assert.Equal(3550308, nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CodigoMunicipio);
+            Assert.Equal(new System.DateTime(2026, 12, 1, 10, 0, 0), nfseCancelamento.Confirmacao.DataHora);
+
+            nfsetipos.ConsultarLoteRpsResposta lote = conversor.ConverteConsultarLoteRpsResposta(Le<nfse_centi.ConsultarLoteRpsResposta>(
+                "<ConsultarLoteRpsResposta xmlns='http://www.centi.com.br/files/nfse.xsd'><ListaMensagemRetornoLote><MensagemRetorno>" +
+                "<IdentificacaoRps><Numero>15</Numero><Serie>A</Serie><Tipo>1</Tipo></IdentificacaoRps><Codigo>E10</Codigo>" +
+                "<Mensagem>RPS já informado</Mensagem></MensagemRetorno></ListaMensagemRetornoLote></ConsultarLoteRpsResposta>"));
+            Assert.Equal(3, lote.Situacao);
+            nfsetipos.tcMensagemRetorno mensagem = Assert.Single(((nfsetipos.ListaMensagemRetorno)lote.Item).MensagemRetorno);
+            Assert.Equal("E10", mensagem.Codigo);
+            Assert.Equal("RPS já informado", mensagem.Mensagem);
+        }
     }
 }
