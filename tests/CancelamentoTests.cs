@@ -8,7 +8,7 @@ namespace testes
 {
     public class CancelamentoTests : TesteComServico
     {
-        private XmlDocument Cancela()
+        private XmlDocument Cancela(bool assinado = true)
         {
             BeltaroCancelarNfseEnvio envio = new BeltaroCancelarNfseEnvio
             {
@@ -27,7 +27,7 @@ namespace testes
                 }
             };
             string resposta = null;
-            plugin.BeltaroCancelarNfse(envio, Url("p"), certificado, ref resposta);
+            plugin.BeltaroCancelarNfse(envio, Url("p"), assinado ? certificado : null, ref resposta);
             return Xml(resposta);
         }
 
@@ -66,6 +66,14 @@ namespace testes
             Assert.Equal("RetCancelamento", Cancela().DocumentElement.FirstChild.LocalName);
             Assert.Equal(5, File.ReadAllLines(arquivo).Length);
             Assert.True(servico.Emitidas[0].Cancelada);
+        }
+
+        [Fact]
+        public void CancelarSemCertificadoSegueSemAssinatura()
+        {
+            EmiteEConsulta();
+
+            Assert.Equal("RetCancelamento", Cancela(false).DocumentElement.FirstChild.LocalName);
         }
 
         [Fact]

@@ -485,8 +485,8 @@ namespace plugins
                     // In a cancellation, the whole InfPedidoCancelamento element is signed, with
                     // no Id attribute reference.
                     AssinadorXml.AssinaXML(certificado, "InfPedidoCancelamento", null, null, ref dtoXml);
-                    xml = dtoXml.OuterXml;
                 }
+                xml = dtoXml.OuterXml;
                 xml = xml.Replace("\"", "'");
                 Log.WriteLine("ENVIO assinado\r\n" + xml);
 
