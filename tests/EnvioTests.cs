@@ -22,6 +22,7 @@ namespace testes
             // O serviço só emite depois de conferir a assinatura, que segue InfDeclaracaoPrestacaoServico.
             NfseEmitida nfse = Assert.Single(servico.Emitidas);
             Assert.Equal("15/A/1", nfse.Rps);
+            Assert.Equal("Manutenção de sistemas", nfse.CompNfse.GetElementsByTagName("Discriminacao", ServicoCenti.NAMESPACE)[0].InnerText);
             XmlNode assinatura = nfse.CompNfse.GetElementsByTagName("Signature", DSIG)[0];
             Assert.Equal("InfDeclaracaoPrestacaoServico", assinatura.PreviousSibling.LocalName);
             Assert.Equal("#RPS15", ((XmlElement)assinatura).GetElementsByTagName("Reference", DSIG)[0].Attributes["URI"].Value);

@@ -76,7 +76,7 @@ namespace testes
                     Valores = new tcValoresDeclaracaoServico { ValorServicos = 1000.00m, ValorPis = 6.50m, ValorPisSpecified = true, Aliquota = 2.00m },
                     IssRetido = 2,
                     ItemListaServico = "01.01",
-                    Discriminacao = "Desenvolvimento de sistemas",
+                    Discriminacao = "Manutenção de sistemas",
                     CodigoMunicipio = 3550308,
                     ExigibilidadeISS = exigibilidadeIss
                 },

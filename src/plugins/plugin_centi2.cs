@@ -1465,9 +1465,8 @@ namespace plugins
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             try
             {
-                // ASCII encoding turns every character above 127 into '?' in the sent body.
-                // Accented letters in names, addresses or Discriminacao reach the provider as '?'.
-                byte[] bytes = Encoding.ASCII.GetBytes(curl);
+                // The JSON body is sent as UTF-8, so accented letters reach the provider intact.
+                byte[] bytes = Encoding.UTF8.GetBytes(curl);
 
                 //Cria a conexão com o webservice passando a url como parâmetro
                 HttpWebRequest requisicao_http = (HttpWebRequest)WebRequest.Create(url);
