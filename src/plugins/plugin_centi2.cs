@@ -1424,10 +1424,10 @@ namespace plugins
         {
             // Builds "lotes<sep><pasta><sep><nome>" relative to the current working directory, with
             // the platform's separator. For example, pasta "12345678000199" and nome "42" give
-            // "lotes/12345678000199/42" on Linux. A null
-            // nome returns the folder itself. Both parts come from request data. Any value that
-            // resolves outside the lotes folder (such as "../x" or a rooted path) throws
-            // ArgumentException, so callers get an exception, not a path.
+            // "lotes/12345678000199/42" on Linux. A null nome returns the folder itself. Both parts
+            // come from request data. Any value that resolves outside the lotes folder (such as
+            // "../x" or a rooted path) throws ArgumentException, so callers get an exception, not a
+            // path.
             string caminho = "lotes" + Path.DirectorySeparatorChar + pasta + (nome == null ? "" : Path.DirectorySeparatorChar + nome);
             // The trailing separator is appended so that a sibling folder such as "lotes2" cannot
             // pass the StartsWith test as if it were inside "lotes".
