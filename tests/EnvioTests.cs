@@ -48,6 +48,7 @@ namespace testes
 
             Assert.Equal("3550308", servico.Emitidas[0].CompNfse.GetElementsByTagName("MunicipioIncidencia", ServicoCenti.NAMESPACE)[0].InnerText);
             Assert.Equal(0, servico.Emitidas[1].CompNfse.GetElementsByTagName("MunicipioIncidencia", ServicoCenti.NAMESPACE).Count);
+            Assert.Equal("2", servico.Emitidas[1].CompNfse.GetElementsByTagName("ExigibilidadeISS", ServicoCenti.NAMESPACE)[0].InnerText);
         }
     }
 }

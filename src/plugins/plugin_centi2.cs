@@ -584,6 +584,7 @@ namespace plugins
             infRPSdest_rps.IdentificacaoRps.Tipo = infRPSorig_rps.IdentificacaoRps.Tipo;
             infRPSdest_rps.DataEmissao = infRPSorig_rps.DataEmissao;
             infRPSdest_servico.ExigibilidadeISS = infRPSorig_servico.ExigibilidadeISS;
+            infRPSdest_servico.ExigibilidadeISSSpecified = true;
             infRPSdest_servico.MunicipioIncidenciaSpecified = false;
             // MunicipioIncidencia is sent only for ExigibilidadeISS 1, 6 or 7, and it takes the
             // service CodigoMunicipio. For any other value, the element is omitted.
@@ -595,7 +596,9 @@ namespace plugins
             infRPSdest.RegimeEspecialTributacaoSpecified = infRPSorig.RegimeEspecialTributacaoSpecified;
             infRPSdest.RegimeEspecialTributacao = infRPSorig.RegimeEspecialTributacao;
             infRPSdest.OptanteSimplesNacional = infRPSorig.OptanteSimplesNacional;
+            infRPSdest.OptanteSimplesNacionalSpecified = true;
             infRPSdest.IncentivoFiscal = infRPSorig.IncentivoFiscal;
+            infRPSdest.IncentivoFiscalSpecified = true;
             infRPSdest_rps.Status = infRPSorig_rps.Status;
             if (infRPSorig_rps.RpsSubstituido != null)
 			{
