@@ -31,17 +31,11 @@ namespace testes
             return Xml(resposta);
         }
 
-        private void EmiteEConsulta()
-        {
-            Emite("15");
-            string resposta = null;
-            plugin.BeltaroConsultarNfseRps(ConsultaRps("p", "15"), Url("p"), certificado, ref resposta);
-        }
-
         [Fact]
         public void CancelarNfseComIdECodigoDoCache()
         {
-            EmiteEConsulta();
+            Emite("15");
+            ConsultaRps("p");
             XmlDocument resposta = Cancela();
 
             // O serviço só cancela com Numero, Id e CodigoVerificacao que conferem e a assinatura válida.
@@ -59,7 +53,8 @@ namespace testes
         [Fact]
         public void CancelarComCacheIncompletoConsultaAntes()
         {
-            EmiteEConsulta();
+            Emite("15");
+            ConsultaRps("p");
             string arquivo = Path.Combine("lotes", CNPJ, "1");
             File.WriteAllLines(arquivo, new[] { "15", "A", "1" });
 
@@ -71,7 +66,8 @@ namespace testes
         [Fact]
         public void CancelarSemCertificadoSegueSemAssinatura()
         {
-            EmiteEConsulta();
+            Emite("15");
+            ConsultaRps("p");
 
             Assert.Equal("RetCancelamento", Cancela(false).DocumentElement.FirstChild.LocalName);
         }
@@ -79,7 +75,8 @@ namespace testes
         [Fact]
         public void CancelarDeNovoDaE99ComOMotivoDoServico()
         {
-            EmiteEConsulta();
+            Emite("15");
+            ConsultaRps("p");
             Cancela();
             XmlDocument resposta = Cancela();
 

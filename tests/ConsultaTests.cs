@@ -10,13 +10,6 @@ namespace testes
 {
     public class ConsultaTests : TesteComServico
     {
-        private string ConsultaRps(string ambiente)
-        {
-            string resposta = null;
-            plugin.BeltaroConsultarNfseRps(ConsultaRps(ambiente, "15"), Url(ambiente), certificado, ref resposta);
-            return resposta;
-        }
-
         [Fact]
         public void ConsultarNfseRpsEmProducaoDevolveANfseEGravaOCache()
         {

@@ -106,6 +106,14 @@ namespace testes
             return resposta;
         }
 
+        // Consulta pelo RPS 15 no ambiente, que grava o cache da NFS-e quando ela existe.
+        protected string ConsultaRps(string ambiente)
+        {
+            string resposta = null;
+            plugin.BeltaroConsultarNfseRps(ConsultaRps(ambiente, "15"), Url(ambiente), certificado, ref resposta);
+            return resposta;
+        }
+
         protected static BeltaroConsultarNfseRpsEnvio ConsultaRps(string ambiente, string numero)
         {
             return new BeltaroConsultarNfseRpsEnvio
