@@ -24,6 +24,7 @@ namespace testes
             Assert.Equal("1", Texto(resposta, "Numero"));
             Assert.Equal("993.50", Texto(resposta, "ValorLiquidoNfse"));
             Assert.Equal(CNPJ, resposta.GetElementsByTagName("Prestador", "*")[0].InnerText.Replace("12345", ""));
+            Assert.Equal(CNPJ, Texto(resposta, "Cnpj"));
             Assert.Equal("Tomador de Testes", Texto(resposta, "RazaoSocial"));
             Assert.Equal("Manutenção de sistemas", Texto(resposta, "Discriminacao"));
             Assert.Equal(new[] { "15", "A", "1", nfse.Id, nfse.CodigoVerificacao }, File.ReadAllLines(Path.Combine("lotes", CNPJ, "1")));

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using System.Xml;
 using System.Xml.Serialization;
 using plugins;
 using Xunit;
@@ -24,7 +25,37 @@ namespace testes
 
         private static nfsetipos.tcInfNfse ConverteNfse(nfse_centi.GerarNfseResposta nfse)
         {
-            return (nfsetipos.tcInfNfse)new plugin_centi2().ConverteConsultarNfseResposta(nfse).Item;
+            return ((nfsetipos.ConsultarLoteRpsRespostaListaNfse)new plugin_centi2().ConverteConsultarNfseResposta(nfse).Item).CompNfse[0].Nfse.InfNfse;
+        }
+
+        private static XmlDocument Escreve(object resposta)
+        {
+            StringWriter texto = new StringWriter();
+            new XmlSerializer(resposta.GetType()).Serialize(texto, resposta);
+            return Xml(texto.ToString());
+        }
+
+        [Fact]
+        public void RespostasComNfseSaemComCompNfse()
+        {
+            plugin_centi2 conversor = new plugin_centi2();
+            XmlDocument rps = Escreve(conversor.ConverteConsultarNfseRpsResposta(Le<nfse_centi.ConsultarNfseRpsResposta>(
+                NFSE_CENTI.Replace("GerarNfseResposta", "ConsultarNfseRpsResposta").Replace("<ListaNfse>", "").Replace("</ListaNfse>", "")), "p"));
+            XmlDocument faixa = Escreve(conversor.ConverteConsultarNfseResposta(Le<nfse_centi.GerarNfseResposta>(NFSE_CENTI)));
+
+            Assert.Equal("ConsultarNfseRpsResposta", rps.GetElementsByTagName("CompNfse", "*")[0].ParentNode.LocalName);
+            Assert.Equal("N42", ((XmlElement)rps.GetElementsByTagName("InfNfse", "*")[0]).GetAttribute("Id"));
+            Assert.Equal("ListaNfse", faixa.GetElementsByTagName("CompNfse", "*")[0].ParentNode.LocalName);
+            Assert.Equal("N42", ((XmlElement)faixa.GetElementsByTagName("InfNfse", "*")[0]).GetAttribute("Id"));
+        }
+
+        [Fact]
+        public void NfseSemOutrasInformacoesConverte()
+        {
+            nfsetipos.tcInfNfse nfse = ConverteNfse(Le<nfse_centi.GerarNfseResposta>(NFSE_CENTI.Replace("<OutrasInformacoes>teste</OutrasInformacoes>", "")));
+
+            Assert.Null(nfse.OutrasInformacoes);
+            Assert.Equal("ABC123", nfse.CodigoVerificacao);
         }
 
         [Fact]
@@ -62,6 +93,8 @@ namespace testes
             Assert.Equal("2.00", nfseCancelamento.versao);
             Assert.Equal("C1", nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.Id);
             Assert.Equal("42", nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero);
+            Assert.Equal(nfsetipos.ItemChoiceType.Cnpj, nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName);
+            Assert.Equal(CNPJ, nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item);
             Assert.Equal("12345", nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal);
             Assert.Equal(3550308, nfseCancelamento.Confirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CodigoMunicipio);
             Assert.Equal(new System.DateTime(2026, 12, 1, 10, 0, 0), nfseCancelamento.Confirmacao.DataHora);

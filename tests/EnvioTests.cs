@@ -1,5 +1,10 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Schema;
+using nfsecomum;
 using servico_centi;
 using Xunit;
 
@@ -49,6 +54,44 @@ namespace testes
             Assert.Equal("3550308", servico.Emitidas[0].CompNfse.GetElementsByTagName("MunicipioIncidencia", ServicoCenti.NAMESPACE)[0].InnerText);
             Assert.Equal(0, servico.Emitidas[1].CompNfse.GetElementsByTagName("MunicipioIncidencia", ServicoCenti.NAMESPACE).Count);
             Assert.Equal("2", servico.Emitidas[1].CompNfse.GetElementsByTagName("ExigibilidadeISS", ServicoCenti.NAMESPACE)[0].InnerText);
+        }
+
+        [Fact]
+        public void TomadorSemIdentificacaoEEmitido()
+        {
+            BeltaroEnviarLoteRpsEnvio lote = Lote("15", 1);
+            lote.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Tomador.IdentificacaoTomador = null;
+            string resposta = null;
+            plugin.BeltaroEnviarLoteRps(lote, Url("p"), certificado, ref resposta);
+
+            Assert.Equal("Tomador de Testes", Assert.Single(servico.Emitidas).CompNfse.GetElementsByTagName("RazaoSocial", ServicoCenti.NAMESPACE)[0].InnerText);
+        }
+
+        [Fact]
+        public void DiscriminacaoComBarraChegaIntacta()
+        {
+            BeltaroEnviarLoteRpsEnvio lote = Lote("15", 1);
+            lote.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.Discriminacao = "Suporte C:\\sistemas";
+            string resposta = null;
+            plugin.BeltaroEnviarLoteRps(lote, Url("p"), certificado, ref resposta);
+
+            Assert.Equal("Suporte C:\\sistemas", Assert.Single(servico.Emitidas).CompNfse.GetElementsByTagName("Discriminacao", ServicoCenti.NAMESPACE)[0].InnerText);
+        }
+
+        [Fact]
+        public void HttpsSemCertificadoSegueParaOEnvio()
+        {
+            TcpListener https = new TcpListener(IPAddress.Loopback, 0);
+            https.Start();
+            string url = "https://127.0.0.1:" + ((IPEndPoint)https.LocalEndpoint).Port + "/nfe/operacao/UF/MUNICIPIO";
+            Task envio = Task.Run(() => { string resposta = null; plugin.BeltaroEnviarLoteRps(Lote("15", 1), url, null, ref resposta); });
+            Task<TcpClient> conexao = https.AcceptTcpClientAsync();
+
+            // O plug-in abre a conexão; fechada sem TLS, a resposta de erro não é XML.
+            Assert.True(conexao.Wait(TimeSpan.FromSeconds(30)));
+            conexao.Result.Close();
+            https.Stop();
+            Assert.ThrowsAny<InvalidOperationException>(() => envio.GetAwaiter().GetResult());
         }
     }
 }

@@ -89,11 +89,10 @@ namespace plugins
             string RetornoXML = "";            
             ServiceNfse servUri = new ServiceNfse();
             servUri.Url = url;
-            if (url.StartsWith("https"))
+            if (url.StartsWith("https") && (certificado != null))
             {
-                // The client certificate is added only for https URLs. A null certificado here
-                // throws at the cast only if the cast is reached with a value, since a null
-                // reference casts to null.
+                // The client certificate is added only for https URLs, and only when there is one:
+                // without it the request goes on unsigned, as above.
                 servUri.ClientCertificates.Add((X509Certificate)certificado);
             }
             // The URL template from RetornaURLs carries the word "operacao" as a placeholder for
@@ -235,7 +234,7 @@ namespace plugins
             servUri.Url = url;
             //Validação do certificado SSL do servidor
             ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidaCertificado);
-            if (url.StartsWith("https")) servUri.ClientCertificates.Add((X509Certificate)certificado);
+            if (url.StartsWith("https") && (certificado != null)) servUri.ClientCertificates.Add((X509Certificate)certificado);
             xml = xml.Replace("\"", "'");
             // Line breaks are removed for the same JSON reason: raw CR or LF characters are not
             // allowed inside a JSON string.
@@ -467,10 +466,10 @@ namespace plugins
                     arq.Close();
                 }
             }
-            // id stays "" when the cache file does not exist, and the "file not found" reply below
-            // is returned without contacting the provider. A null id from a file that is still
-            // short after the re-read is not equal to "", so it goes on to the send branch.
-            if (id != "")
+            // id stays "" when the cache file does not exist, and null when the file is still short
+            // after the re-read. In both cases the "file not found" reply below is returned
+            // without contacting the provider.
+            if ((id != null) && (id != ""))
             {
                 // Ajuste no xml do envio com id e codigoVerificação
                 xml = xml.Replace("<IdentificacaoNfse>", "<IdentificacaoNfse><Id>" + id + "</Id>");
@@ -494,7 +493,7 @@ namespace plugins
                 string RetornoXML = "";			
                 ServiceNfse servUri = new ServiceNfse();
                 servUri.Url = url;
-                if (url.StartsWith("https"))
+                if (url.StartsWith("https") && (certificado != null))
                 {
                     servUri.ClientCertificates.Add((X509Certificate)certificado);
                 }
@@ -653,14 +652,17 @@ namespace plugins
                 infRPSdest.Tomador = new nfse_centi.tcDadosTomador();
                 nfse_centi.tcDadosTomador tomadorDest = infRPSdest.Tomador;
                 nfsetipos.tcDadosTomador tomadorOrig = infRPSorig.Tomador;
-                tomadorDest.IdentificacaoTomador = new nfse_centi.tcIdentificacaoTomador();
-                if (tomadorOrig.IdentificacaoTomador.CpfCnpj != null)
-				{
-                    tomadorDest.IdentificacaoTomador.CpfCnpj = new nfse_centi.tcCpfCnpj();
-                    tomadorDest.IdentificacaoTomador.CpfCnpj.ItemElementName = tomadorOrig.IdentificacaoTomador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cpf ? nfse_centi.ItemChoiceType.Cpf : nfse_centi.ItemChoiceType.Cnpj;
-                    tomadorDest.IdentificacaoTomador.CpfCnpj.Item = tomadorOrig.IdentificacaoTomador.CpfCnpj.Item;
+                if (tomadorOrig.IdentificacaoTomador != null)
+                {
+                    tomadorDest.IdentificacaoTomador = new nfse_centi.tcIdentificacaoTomador();
+                    if (tomadorOrig.IdentificacaoTomador.CpfCnpj != null)
+				    {
+                        tomadorDest.IdentificacaoTomador.CpfCnpj = new nfse_centi.tcCpfCnpj();
+                        tomadorDest.IdentificacaoTomador.CpfCnpj.ItemElementName = tomadorOrig.IdentificacaoTomador.CpfCnpj.ItemElementName == nfsetipos.ItemChoiceType.Cpf ? nfse_centi.ItemChoiceType.Cpf : nfse_centi.ItemChoiceType.Cnpj;
+                        tomadorDest.IdentificacaoTomador.CpfCnpj.Item = tomadorOrig.IdentificacaoTomador.CpfCnpj.Item;
+                    }
+                    tomadorDest.IdentificacaoTomador.InscricaoMunicipal = tomadorOrig.IdentificacaoTomador.InscricaoMunicipal;
                 }
-                tomadorDest.IdentificacaoTomador.InscricaoMunicipal = tomadorOrig.IdentificacaoTomador.InscricaoMunicipal;
                 tomadorDest.RazaoSocial = tomadorOrig.RazaoSocial;
                 if (tomadorOrig.Endereco != null)
 			    {
@@ -1009,9 +1011,9 @@ namespace plugins
                 nfseOrig = orig.CompNfse;
                 nfsetipos.tcInfNfse nfseDest = tcCompNfses[0].Nfse.InfNfse;
                 ConverteNfse(nfseOrig, nfseDest, ambiente);
-                // The returned Item is the inner tcInfNfse, and the array built above is not used
-                // for it.
-                dest.Item = nfseDest;
+                // The returned Item is the CompNfse built above, the element that the reply's
+                // choice expects.
+                dest.Item = tcCompNfses[0];
             }
             return dest;
         }
@@ -1039,7 +1041,7 @@ namespace plugins
                 nfsetipos.tcInfNfse nfseDest = tcCompNfses[0].Nfse.InfNfse;
                 // This conversion always uses production mode ("p"), so the full NFS-e is mapped.
                 ConverteNfse(nfseOrig, nfseDest, "p");
-                dest.Item = nfseDest;
+                ((nfsetipos.ConsultarLoteRpsRespostaListaNfse)dest.Item).CompNfse = tcCompNfses;
             }
             return dest;
         }
@@ -1098,7 +1100,8 @@ namespace plugins
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento.CodigoCancelamentoSpecified = true;
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse = new nfsetipos.tcIdentificacaoNfse();
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj = new nfsetipos.tcCpfCnpj();
-                confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName = nfsetipos.ItemChoiceType.Cpf;
+                confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName = tcConfirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.ItemElementName == nfse_centi.ItemChoiceType.Cpf ? nfsetipos.ItemChoiceType.Cpf : nfsetipos.ItemChoiceType.Cnpj;
+                confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item = tcConfirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CpfCnpj.Item;
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal = tcConfirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.InscricaoMunicipal;
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CodigoMunicipio = tcConfirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.CodigoMunicipio;
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero = tcConfirmacao.Pedido.InfPedidoCancelamento.IdentificacaoNfse.Numero;
@@ -1197,8 +1200,9 @@ namespace plugins
                 nfseDest.CodigoVerificacao = nfseOrig.Nfse.InfNfse.CodigoVerificacao;
                 nfseDest.DataEmissao = nfseOrig.Nfse.InfNfse.DataEmissao;
                 nfseDest.NfseSubstituida = null;
-                // Whitespace-only OutrasInformacoes is left unset instead of being sent as blank.
-                if (nfseOrig.Nfse.InfNfse.OutrasInformacoes.Trim() != "")
+                // A missing or whitespace-only OutrasInformacoes is left unset instead of being sent
+                // as blank.
+                if ((nfseOrig.Nfse.InfNfse.OutrasInformacoes != null) && (nfseOrig.Nfse.InfNfse.OutrasInformacoes.Trim() != ""))
                 {
                     nfseDest.OutrasInformacoes = nfseOrig.Nfse.InfNfse.OutrasInformacoes.Trim();
                 }
@@ -1343,7 +1347,7 @@ namespace plugins
                 {
                     infRPSdest.Prestador = new nfsetipos.tcIdentificacaoPrestador();
                     infRPSdest.Prestador.CpfCnpj = new nfsetipos.tcCpfCnpj();
-                    infRPSdest.Prestador.CpfCnpj.ItemElementName = nfsetipos.ItemChoiceType.Cpf;
+                    infRPSdest.Prestador.CpfCnpj.ItemElementName = IdentificacaoPrestadorOrig.CpfCnpj.ItemElementName == nfse_centi.ItemChoiceType.Cpf ? nfsetipos.ItemChoiceType.Cpf : nfsetipos.ItemChoiceType.Cnpj;
                     // The provider CPF/CNPJ is stored without dots, slashes or hyphens.
                     infRPSdest.Prestador.CpfCnpj.Item = IdentificacaoPrestadorOrig.CpfCnpj.Item.Replace(".", "").Replace("/", "").Replace("-", "");
                     infRPSdest.Prestador.InscricaoMunicipal = IdentificacaoPrestadorOrig.InscricaoMunicipal;
@@ -1449,10 +1453,12 @@ namespace plugins
             string retorno = "";
             string curl;
 
-            // The JSON body is built by concatenation, and none of xml, usuario or senha is
-            // escaped. Values containing a double quote, a backslash or a control character
-            // produce invalid JSON. This is why every caller first swaps quotes for apostrophes
-            // and removes line breaks from the XML.
+            // The JSON body is built by concatenation, with xml, usuario and senha escaped as JSON
+            // strings, so a double quote, a backslash or a control character in them keeps the
+            // body valid.
+            xml = System.Web.HttpUtility.JavaScriptStringEncode(xml);
+            usuario = System.Web.HttpUtility.JavaScriptStringEncode(usuario);
+            senha = System.Web.HttpUtility.JavaScriptStringEncode(senha);
             curl = "{\"xml\": \"" + xml + "\",\"usuario\": \"" + usuario + "\",\"senha\": \"" + senha + "\"}";
             // Same body as curl with the password replaced by "***", so the log never holds the
             // real password. Keep the two strings in step when the body changes.
