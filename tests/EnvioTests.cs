@@ -79,7 +79,7 @@ namespace testes
         }
 
         [Fact]
-        public void HttpsSemCertificadoSegueParaOEnvio()
+        public async Task HttpsSemCertificadoSegueParaOEnvio()
         {
             TcpListener https = new TcpListener(IPAddress.Loopback, 0);
             https.Start();
@@ -88,10 +88,10 @@ namespace testes
             Task<TcpClient> conexao = https.AcceptTcpClientAsync();
 
             // O plug-in abre a conexão; fechada sem TLS, a resposta de erro não é XML.
-            Assert.True(conexao.Wait(TimeSpan.FromSeconds(30)));
-            conexao.Result.Close();
+            Assert.Same(conexao, await Task.WhenAny(conexao, Task.Delay(TimeSpan.FromSeconds(30))));
+            (await conexao).Close();
             https.Stop();
-            Assert.ThrowsAny<InvalidOperationException>(() => envio.GetAwaiter().GetResult());
+            await Assert.ThrowsAnyAsync<InvalidOperationException>(() => envio);
         }
     }
 }
