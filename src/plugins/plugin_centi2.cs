@@ -326,11 +326,10 @@ namespace plugins
             if (File.Exists(nomearquivo))
             {
                 StreamReader arq = new StreamReader(nomearquivo);
-                string cabecalho = arq.ReadLine();
-                // Line 2 of the cache file is the RPS Serie and line 1 is the RPS Numero. They are
-                // passed as Numero and Serie below despite the local names. ReadLine returns null
-                // when the file has fewer lines.
-                string id = arq.ReadLine();
+                string numeroRps = arq.ReadLine();
+                // Line 1 of the cache file is the RPS Numero and line 2 is the RPS Serie. ReadLine
+                // returns null when the file has fewer lines.
+                string serieRps = arq.ReadLine();
                 string tipo = arq.ReadLine();
 
                 arq.Close();
@@ -341,8 +340,8 @@ namespace plugins
                 beltaroConsultarNfseRpsEnvio.Ambiente = envio.Ambiente;
                 beltaroConsultarNfseRpsEnvio.ConsultarNfseRpsEnvio = new nfsetipos.ConsultarNfseRpsEnvio();
                 beltaroConsultarNfseRpsEnvio.ConsultarNfseRpsEnvio.IdentificacaoRps = new nfsetipos.tcIdentificacaoRps();
-                beltaroConsultarNfseRpsEnvio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero = cabecalho;
-                beltaroConsultarNfseRpsEnvio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie = id;
+                beltaroConsultarNfseRpsEnvio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero = numeroRps;
+                beltaroConsultarNfseRpsEnvio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie = serieRps;
 
                 // Only an empty third line defaults to Tipo 1. A missing line gives null, and
                 // SByte.Parse throws on it.
@@ -410,8 +409,8 @@ namespace plugins
             if (File.Exists(nomearquivo))
             {
                 StreamReader arq = new StreamReader(nomearquivo);
-                string cabecalho = arq.ReadLine();
-                string idrecibo = arq.ReadLine();
+                string numeroRps = arq.ReadLine();
+                string serieRps = arq.ReadLine();
                 string tipo = arq.ReadLine();
                 try
                 {
@@ -451,8 +450,8 @@ namespace plugins
                     BeltaroConsultarNfse(beltaroConsultarNfseEnvio, url, certificado, ref resposta);
 
                     arq = new StreamReader(nomearquivo);
-                    cabecalho = arq.ReadLine();
-                    idrecibo = arq.ReadLine();
+                    numeroRps = arq.ReadLine();
+                    serieRps = arq.ReadLine();
                     tipo = arq.ReadLine();
                     try
                     {
@@ -856,8 +855,8 @@ namespace plugins
             byte[] byteArray = Encoding.UTF8.GetBytes(linha);
             stream.Write(byteArray, 0, byteArray.Length);
             stream.Seek(0, SeekOrigin.Begin);
-            XmlSerializer serializer3 = new XmlSerializer(typeof(nfse_centi.GerarNfseResposta));
-            nfse_centi.GerarNfseResposta nfse = (nfse_centi.GerarNfseResposta)serializer3.Deserialize(stream);
+            XmlSerializer serializer = new XmlSerializer(typeof(nfse_centi.GerarNfseResposta));
+            nfse_centi.GerarNfseResposta nfse = (nfse_centi.GerarNfseResposta)serializer.Deserialize(stream);
 
             // Situacao 3 is used when the reply lists messages and 4 when it carries an NFS-e,
             // matching the values that BeltaroConsultarLoteRps adds by text.
@@ -1086,13 +1085,13 @@ namespace plugins
             // fails the cast with InvalidCastException.
             if ((orig.Item.GetType() == typeof(nfse_centi.tcCancelamentoNfse)) || (orig.Item.GetType() == typeof(nfse_centi.RetCancelamento)))
             {
-                nfse_centi.RetCancelamento RetCancelamento = (nfse_centi.RetCancelamento)orig.Item;
+                nfse_centi.RetCancelamento retCancelamentoCenti = (nfse_centi.RetCancelamento)orig.Item;
                 nfsetipos.RetCancelamento retCancelamento = new nfsetipos.RetCancelamento();
                 retCancelamento.NfseCancelamento = new nfsetipos.tcCancelamentoNfse[1];
                 retCancelamento.NfseCancelamento[0] = new nfsetipos.tcCancelamentoNfse();
-                retCancelamento.NfseCancelamento[0].versao = RetCancelamento.NfseCancelamento[0].versao;
+                retCancelamento.NfseCancelamento[0].versao = retCancelamentoCenti.NfseCancelamento[0].versao;
                 nfsetipos.tcConfirmacaoCancelamento confirmacaoCancelamento = new nfsetipos.tcConfirmacaoCancelamento();
-                nfse_centi.tcCancelamentoNfse tcCancelamento = RetCancelamento.NfseCancelamento[0];
+                nfse_centi.tcCancelamentoNfse tcCancelamento = retCancelamentoCenti.NfseCancelamento[0];
                 nfse_centi.tcConfirmacaoCancelamento tcConfirmacao = tcCancelamento.Confirmacao;
                 confirmacaoCancelamento.Pedido = new nfsetipos.tcPedidoCancelamento();
                 confirmacaoCancelamento.Pedido.InfPedidoCancelamento = new nfsetipos.tcInfPedidoCancelamento();
@@ -1286,20 +1285,20 @@ namespace plugins
                 // flagged as not specified.
                 if (infRPSorig_servico.Valores != null)
                 {
-                    nfse_centi.tcValoresDeclaracaoServico valoresDest = infRPSorig_servico.Valores;
-                    nfsetipos.tcValoresDeclaracaoServico valoresOrig = infRPSdest_servico.Valores;
-                    valoresOrig.ValorServicos = valoresDest.ValorServicos;
-                    valoresOrig.ValorDeducoesSpecified = false;
-                    valoresOrig.ValorPisSpecified = false;
-                    valoresOrig.ValorCofinsSpecified = false;
-                    valoresOrig.ValorInssSpecified = false;
-                    valoresOrig.ValorIrSpecified = false;
-                    valoresOrig.ValorCsllSpecified = false;
-                    valoresOrig.OutrasRetencoesSpecified = false;
-                    valoresOrig.ValorIssSpecified = false;
-                    valoresOrig.AliquotaSpecified = false;
-                    valoresOrig.DescontoIncondicionadoSpecified = false;
-                    valoresOrig.DescontoCondicionadoSpecified = false;
+                    nfse_centi.tcValoresDeclaracaoServico valoresOrig = infRPSorig_servico.Valores;
+                    nfsetipos.tcValoresDeclaracaoServico valoresDest = infRPSdest_servico.Valores;
+                    valoresDest.ValorServicos = valoresOrig.ValorServicos;
+                    valoresDest.ValorDeducoesSpecified = false;
+                    valoresDest.ValorPisSpecified = false;
+                    valoresDest.ValorCofinsSpecified = false;
+                    valoresDest.ValorInssSpecified = false;
+                    valoresDest.ValorIrSpecified = false;
+                    valoresDest.ValorCsllSpecified = false;
+                    valoresDest.OutrasRetencoesSpecified = false;
+                    valoresDest.ValorIssSpecified = false;
+                    valoresDest.AliquotaSpecified = false;
+                    valoresDest.DescontoIncondicionadoSpecified = false;
+                    valoresDest.DescontoCondicionadoSpecified = false;
                     infRPSdest_servico.IssRetido = infRPSorig_servico.IssRetido;
                 }
                 // IssRetido defaults to 2 and takes the provider value only when it is above zero,
@@ -1451,7 +1450,7 @@ namespace plugins
         {
             //Variável que receberá os dados de retorno
             string retorno = "";
-            string curl;
+            string json;
 
             // The JSON body is built by concatenation, with xml, usuario and senha escaped as JSON
             // strings, so a double quote, a backslash or a control character in them keeps the
@@ -1459,11 +1458,11 @@ namespace plugins
             xml = System.Web.HttpUtility.JavaScriptStringEncode(xml);
             usuario = System.Web.HttpUtility.JavaScriptStringEncode(usuario);
             senha = System.Web.HttpUtility.JavaScriptStringEncode(senha);
-            curl = "{\"xml\": \"" + xml + "\",\"usuario\": \"" + usuario + "\",\"senha\": \"" + senha + "\"}";
-            // Same body as curl with the password replaced by "***", so the log never holds the
+            json = "{\"xml\": \"" + xml + "\",\"usuario\": \"" + usuario + "\",\"senha\": \"" + senha + "\"}";
+            // Same body as json with the password replaced by "***", so the log never holds the
             // real password. Keep the two strings in step when the body changes.
-            string curlLog = "{\"xml\": \"" + xml + "\",\"usuario\": \"" + usuario + "\",\"senha\": \"***\"}";
-            Log.WriteLine("url: " + url + "\n" + curlLog);
+            string jsonLog = "{\"xml\": \"" + xml + "\",\"usuario\": \"" + usuario + "\",\"senha\": \"***\"}";
+            Log.WriteLine("url: " + url + "\n" + jsonLog);
 
             //Define o tipo de requisição que será enviado ao web service
             //Nesse caso iremos utilizar o POST para enviar o xml
@@ -1475,7 +1474,7 @@ namespace plugins
             try
             {
                 // The JSON body is sent as UTF-8, so accented letters reach the provider intact.
-                byte[] bytes = Encoding.UTF8.GetBytes(curl);
+                byte[] bytes = Encoding.UTF8.GetBytes(json);
 
                 //Cria a conexão com o webservice passando a url como parâmetro
                 HttpWebRequest requisicao_http = (HttpWebRequest)WebRequest.Create(url);
