@@ -93,7 +93,7 @@ namespace plugins
             {
                 // The client certificate is added only for https URLs, and only when there is one:
                 // without it the request goes on unsigned, as above.
-                servUri.ClientCertificates.Add((X509Certificate)certificado);
+                servUri.ClientCertificates.Add(certificado);
             }
             // The URL template from RetornaURLs carries the word "operacao" as a placeholder for
             // the operation. For example, ".../nfe/operacao/UF/MUNICIPIO" becomes
@@ -217,7 +217,6 @@ namespace plugins
             dtoXml.LoadXml(xml);
 
             //Seleciona o elemento que será usado na URL GET
-            XmlNodeList IdentificacaoRps = dtoXml.GetElementsByTagName("IdentificacaoRps", "*");
             // GetElementsByTagName searches the whole request document. Indexes [0] below assume
             // the first Numero, Serie and Tipo elements are those of IdentificacaoRps, which holds
             // as long as Prestador contains no element with these names.
@@ -234,7 +233,7 @@ namespace plugins
             servUri.Url = url;
             //Validação do certificado SSL do servidor
             ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidaCertificado);
-            if (url.StartsWith("https") && (certificado != null)) servUri.ClientCertificates.Add((X509Certificate)certificado);
+            if (url.StartsWith("https") && (certificado != null)) servUri.ClientCertificates.Add(certificado);
             xml = xml.Replace("\"", "'");
             // Line breaks are removed for the same JSON reason: raw CR or LF characters are not
             // allowed inside a JSON string.
@@ -433,8 +432,7 @@ namespace plugins
                     beltaroConsultarNfseEnvio.Ambiente = envio.Ambiente;
                     beltaroConsultarNfseEnvio.ConsultarNfseFaixaEnvio = new nfsetipos.ConsultarNfseFaixaEnvio();
                     beltaroConsultarNfseEnvio.ConsultarNfseFaixaEnvio.Faixa = new nfsetipos.ConsultarNfseFaixaEnvioFaixa();
-                    nfsetipos.tcIdentificacaoNfse tcidentificacaoNfse = new nfsetipos.tcIdentificacaoNfse();
-                    tcidentificacaoNfse = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse;
+                    nfsetipos.tcIdentificacaoNfse tcidentificacaoNfse = envio.CancelarNfseEnvio.Pedido.InfPedidoCancelamento.IdentificacaoNfse;
                     beltaroConsultarNfseEnvio.ConsultarNfseFaixaEnvio.Faixa.NumeroNfseInicial = tcidentificacaoNfse.Numero;
                     beltaroConsultarNfseEnvio.ConsultarNfseFaixaEnvio.Prestador = new nfsetipos.tcIdentificacaoPrestador();
                     beltaroConsultarNfseEnvio.ConsultarNfseFaixaEnvio.Prestador.CpfCnpj = new nfsetipos.tcCpfCnpj();
@@ -494,7 +492,7 @@ namespace plugins
                 servUri.Url = url;
                 if (url.StartsWith("https") && (certificado != null))
                 {
-                    servUri.ClientCertificates.Add((X509Certificate)certificado);
+                    servUri.ClientCertificates.Add(certificado);
                 }
             	url = url.Replace("operacao", "cancelar");
                 RetornoXML = Transmite(url, xml, envio.Credenciais.Usuario, envio.Credenciais.Senha);
@@ -523,7 +521,6 @@ namespace plugins
                 }
                 else
                 {
-                    XmlNodeList numeroNfseNode = dtoXmlResp.GetElementsByTagName("Numero", "*");
                     XmlNodeList cnpjNode = dtoXmlResp.GetElementsByTagName("Cnpj", "*");
                     XmlNodeList inscricaoMunicipalNode = dtoXmlResp.GetElementsByTagName("InscricaoMunicipal", "*");
                     XmlNodeList codigoMunicipioNode = dtoXmlResp.GetElementsByTagName("CodigoMunicipio");
@@ -539,7 +536,7 @@ namespace plugins
                     // a namespace.
                     resposta = "<?xml version=\"1.0\" ?><CancelarNfseResposta xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns=\"http://www.abrasf.org.br/nfse.xsd\"><RetCancelamento><NfseCancelamento versao=\"2.00\">" +
                         "<Confirmacao><Pedido><InfPedidoCancelamento>" +
-                        "<IdentificacaoNfse><Numero>" + numeroNfseNode[0].InnerText + "</Numero>" +
+                        "<IdentificacaoNfse><Numero>" + numeroNodeResp[0].InnerText + "</Numero>" +
                         "<CpfCnpj><Cnpj>" + cnpjNode[0].InnerText + "</Cnpj></CpfCnpj>" +
                         "<InscricaoMunicipal>" + inscricaoMunicipalNode[0].InnerText + "</InscricaoMunicipal>" +
                         "<CodigoMunicipio>" + codigoMunicipioNode[0].InnerText + "</CodigoMunicipio></IdentificacaoNfse>" +
@@ -819,11 +816,11 @@ namespace plugins
             dest.Items = new object[3];
             dest.ItemsElementName = new nfsetipos.ItemsChoiceType3[3];
             dest.ItemsElementName[0] = nfsetipos.ItemsChoiceType3.NumeroLote;
-            ((object[])dest.Items)[0] = NumeroLote;
+            dest.Items[0] = NumeroLote;
             dest.ItemsElementName[1] = nfsetipos.ItemsChoiceType3.DataRecebimento;
-            ((object[])dest.Items)[1] = DateTime.Now;
+            dest.Items[1] = DateTime.Now;
             dest.ItemsElementName[2] = nfsetipos.ItemsChoiceType3.Protocolo;
-            ((object[])dest.Items)[2] = protocolo;
+            dest.Items[2] = protocolo;
             return dest;
         }
 
@@ -876,11 +873,9 @@ namespace plugins
                 tcCompNfses[0].Nfse.versao = "2.00";
                 tcCompNfses[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
 
-                nfse_centi.GerarNfseRespostaListaNfse listanfses = new nfse_centi.GerarNfseRespostaListaNfse();
-                nfse_centi.tcCompNfse nfseOrig = new nfse_centi.tcCompNfse();
                 // ListaNfse must be present in a reply without messages, or this throws
                 // NullReferenceException.
-                nfseOrig = nfse.ListaNfse.CompNfse;
+                nfse_centi.tcCompNfse nfseOrig = nfse.ListaNfse.CompNfse;
                 nfsetipos.tcInfNfse nfseDest = tcCompNfses[0].Nfse.InfNfse;
                 ConverteNfse(nfseOrig, nfseDest, envio.Ambiente);
 
@@ -954,9 +949,7 @@ namespace plugins
                 nfsetipos.tcCompNfse tcCompNfse = new nfsetipos.tcCompNfse();
                 tcCompNfse.Nfse = new nfsetipos.tcNfse();
                 tcCompNfse.Nfse.InfNfse = new nfsetipos.tcInfNfse();
-                nfse_centi.GerarNfseRespostaListaNfse listanfses = new nfse_centi.GerarNfseRespostaListaNfse();
-                nfse_centi.tcCompNfse nfseOrig = new nfse_centi.tcCompNfse();
-                nfseOrig = orig.ListaNfse.CompNfse;
+                nfse_centi.tcCompNfse nfseOrig = orig.ListaNfse.CompNfse;
                 nfsetipos.tcInfNfse nfseDest = tcCompNfse.Nfse.InfNfse;
                 ConverteNfse(nfseOrig, nfseDest, ambiente);
                 dest.Item = tcCompNfse;
@@ -980,7 +973,7 @@ namespace plugins
                 System.IO.StreamWriter file = new StreamWriter(CaminhoLote(envio.ConsultarNfseRpsEnvio.Prestador.CpfCnpj.Item, tcCompNfse.Nfse.InfNfse.Numero));
                 file.WriteLine(envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Numero);
                 file.WriteLine(envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Serie);
-                file.WriteLine((int)envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Tipo);
+                file.WriteLine(envio.ConsultarNfseRpsEnvio.IdentificacaoRps.Tipo);
                 file.WriteLine(orig.ListaNfse.CompNfse.Nfse.InfNfse.Id);
                 file.WriteLine(orig.ListaNfse.CompNfse.Nfse.InfNfse.CodigoVerificacao);
                 file.Close();
@@ -1005,9 +998,7 @@ namespace plugins
                 tcCompNfses[0].Nfse = new nfsetipos.tcNfse();
                 tcCompNfses[0].Nfse.versao = "2.00";
                 tcCompNfses[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
-                nfse_centi.GerarNfseRespostaListaNfse listanfses = new nfse_centi.GerarNfseRespostaListaNfse();
-                nfse_centi.tcCompNfse nfseOrig = new nfse_centi.tcCompNfse();
-                nfseOrig = orig.CompNfse;
+                nfse_centi.tcCompNfse nfseOrig = orig.CompNfse;
                 nfsetipos.tcInfNfse nfseDest = tcCompNfses[0].Nfse.InfNfse;
                 ConverteNfse(nfseOrig, nfseDest, ambiente);
                 // The returned Item is the CompNfse built above, the element that the reply's
@@ -1034,9 +1025,7 @@ namespace plugins
                 tcCompNfses[0].Nfse = new nfsetipos.tcNfse();
                 tcCompNfses[0].Nfse.versao = "2.00";
                 tcCompNfses[0].Nfse.InfNfse = new nfsetipos.tcInfNfse();
-                nfse_centi.GerarNfseRespostaListaNfse listanfses = new nfse_centi.GerarNfseRespostaListaNfse();
-                nfse_centi.tcCompNfse nfseOrig = new nfse_centi.tcCompNfse();
-                nfseOrig = orig.ListaNfse.CompNfse;
+                nfse_centi.tcCompNfse nfseOrig = orig.ListaNfse.CompNfse;
                 nfsetipos.tcInfNfse nfseDest = tcCompNfses[0].Nfse.InfNfse;
                 // This conversion always uses production mode ("p"), so the full NFS-e is mapped.
                 ConverteNfse(nfseOrig, nfseDest, "p");
